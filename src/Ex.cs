@@ -6,6 +6,16 @@ using UnityEngine;
 public class Ex : MonoBehaviour
 {
 
+    // Above the screen top the blast is over, and the game can end again.
+    void Update()
+    {
+        if (transform.position.y > 12f)
+        {
+            DropItemManager.Instance.isFireStart = false;
+            Destroy(gameObject);
+        }
+    }
+
     void OnTriggerEnter2D(Collider2D other)
     {
 
