@@ -187,6 +187,7 @@ public class GameManager : MonoBehaviour
         if (highestScore < gameScore)
         {
             PlayerPrefs.SetInt(HIGHEST_SCORE_KEY, gameScore);
+            highestScore = gameScore;
 
             // Moves the new-record badge right as the score gains digits: 0.7 per digit, from 1.5
             // for one or two digits up to 4.3 for six or more.
@@ -218,7 +219,6 @@ public class GameManager : MonoBehaviour
             anim.SetTrigger("Play");
         }
 
-        // Shows the previous best, read before it was overwritten.
         highestScoreText.text = highestScore.ToString();
 
         GameCenterManager.Instance.ReportScore(gameScore, new GameCenterManager.ReportScoreCallback(ReportScoreCallback));
