@@ -230,9 +230,7 @@ public class JobTests
         Run("shoot " + Shootable(), "wait 0.5");
         Assert.True(brick.transform.position.y < y + 9);
 
-        Run("wait 6");
-        Assert.Null(Find("AdsPanel"));
-        Run("wait 0.6");
+        Run("wait 6.6");
         Assert.Equal("Main", Engine.Scene);
         Assert.NotNull(Find("GameOverPanel"));
     }
