@@ -46,7 +46,7 @@ public class BrickFactory : MonoBehaviour
 
         BrickBuff brick = new BrickBuff();
         brick.type = type;
-        brick.item = Instantiate(GetPrefab(type), position, new Quaternion(0, 0, 0, 0));
+        brick.item = Instantiate(GetPrefab(type), position, Quaternion.identity);
         pool.Add(brick);
 
         return brick;

@@ -131,7 +131,7 @@ public class DropItemManager : MonoBehaviour
                         StopGame();
                         exitPanel.SetActive(true);
                     }
-                    else
+                    else if (exitPanel.activeSelf)
                     {
                         CloseExit();
                     }
@@ -520,7 +520,7 @@ public class DropItemManager : MonoBehaviour
             BrickBuff buff = buffs[i];
             if (buff.type != 0)
             {
-                teachHand = Instantiate(teachObj, new Vector3(buff.item.transform.position.x + 1.35f, -5f, 0), new Quaternion(0, 0, 0, 0));
+                teachHand = Instantiate(teachObj, new Vector3(buff.item.transform.position.x + 1.35f, -5f, 0), Quaternion.identity);
                 break;
             }
         }

@@ -10,10 +10,8 @@ public class LoadingRotation : MonoBehaviour {
 	void Start () {
         rt = GetComponent<RectTransform>();
 
-        // Each StartCoroutine(AutoRotate()) creates a new iterator, so these StopCoroutine calls
-        // do not stop an earlier run.
-        StopCoroutine(AutoRotate());
-        StartCoroutine(AutoRotate());
+        StopCoroutine("AutoRotate");
+        StartCoroutine("AutoRotate");
 	}
 	
 	// Update is called once per frame
@@ -23,13 +21,14 @@ public class LoadingRotation : MonoBehaviour {
 
     private void OnDisable()
     {
-        StopCoroutine(AutoRotate());
+        StopCoroutine("AutoRotate");
     }
 
     private void OnEnable()
     {
-        StopCoroutine(AutoRotate());
-        StartCoroutine(AutoRotate());
+        rt = GetComponent<RectTransform>();
+        StopCoroutine("AutoRotate");
+        StartCoroutine("AutoRotate");
     }
 
     public IEnumerator AutoRotate()

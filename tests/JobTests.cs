@@ -220,6 +220,9 @@ public class JobTests
         Run("shoot " + Shootable(), "wait 4");
         Assert.True(drop.isStop);
         Assert.NotNull(Find("AdsPanel"));
+        Run("back", "wait 1");
+        Assert.True(drop.isStop);
+        Assert.NotNull(Find("AdsPanel"));
 
         GameObject brick = drop.itemList[5][0].item;
         float y = brick.transform.position.y;
@@ -295,7 +298,8 @@ public class JobTests
         GameObject load = Find("LoadPanel");
         Assert.NotNull(load);
         Run("wait 0.25");
-        Assert.Equal(-135, load.transform.eulerAngles.z);
+        Assert.Equal(-180, load.transform.eulerAngles.z);
+        Assert.DoesNotContain("Exception", output.ToString());
         Run("wait 1");
         Assert.Null(Find("LoadPanel"));
     }
