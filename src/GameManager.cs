@@ -243,7 +243,7 @@ public class GameManager : MonoBehaviour
         //先登录再分享
         if (FacebookShareManager.Instance.FacebookIsLogin())
         {
-            FacebookShareManager.Instance.FaceBookShareLedaerboadrd(this, new FacebookShareManager.FaceBookShareLedaerboadrdCallBack(ShareLeaderboardFacebookCallback));
+            FacebookShareManager.Instance.FaceBookShareLeaderboard(this, new FacebookShareManager.FaceBookShareLeaderboardCallBack(ShareLeaderboardFacebookCallback));
         }
         else
         {
@@ -260,7 +260,7 @@ public class GameManager : MonoBehaviour
         if (isSucceed)
         {
 
-            FacebookShareManager.Instance.FaceBookShareLedaerboadrd(this, new FacebookShareManager.FaceBookShareLedaerboadrdCallBack(ShareLeaderboardFacebookCallback));
+            FacebookShareManager.Instance.FaceBookShareLeaderboard(this, new FacebookShareManager.FaceBookShareLeaderboardCallBack(ShareLeaderboardFacebookCallback));
 
         }
         else

@@ -54,7 +54,7 @@ public class RankManager
 public class FacebookShareManager
 {
     public delegate void LoginFacebookCallback(bool isSucceed);
-    public delegate void FaceBookShareLedaerboadrdCallBack(bool isSucceed, string res);
+    public delegate void FaceBookShareLeaderboardCallBack(bool isSucceed, string res);
 
     private bool loggedIn;
 
@@ -72,12 +72,12 @@ public class FacebookShareManager
         callback(true);
     }
 
-    public void FaceBookShareLedaerboadrd(MonoBehaviour behaviour, FaceBookShareLedaerboadrdCallBack callback)
+    public void FaceBookShareLeaderboard(MonoBehaviour behaviour, FaceBookShareLeaderboardCallBack callback)
     {
         behaviour.StartCoroutine(Share(callback));
     }
 
-    private IEnumerator Share(FaceBookShareLedaerboadrdCallBack callback)
+    private IEnumerator Share(FaceBookShareLeaderboardCallBack callback)
     {
         yield return null;
         callback(true, "capture_success");
