@@ -281,9 +281,7 @@ public class DropItemManager : MonoBehaviour
     //获取一个物体 type(0-property 1-generalItem 2-doubleItem)
     private BrickBuff GetItemForVector(int type, Vector3 v)
     {
-        BrickBuff brick = BrickFactory.Instance.GetOne(type, v);
-
-        return brick;
+        return BrickFactory.Instance.GetOne(type, v);
     }
 
     //移除一个普通物体
@@ -436,7 +434,7 @@ public class DropItemManager : MonoBehaviour
 
         if (info.itemTag.Equals(ItemInfo.EMPTY_ITEM_TAG))
         {
-            if (isContinue != true)
+            if (!isContinue)
             {
                 ChangeToGeneralItem(item);
             }
@@ -544,7 +542,7 @@ public class DropItemManager : MonoBehaviour
     private void EndGame()
     {
         adsPanel.SetActive(false);
-        this.GetComponent<SceneFadeController>().FadeOut(new System.Action(FadeOutToEnd));
+        this.GetComponent<SceneFadeController>().FadeOut(FadeOutToEnd);
     }
 
     private void FadeOutToEnd()
@@ -605,13 +603,11 @@ public class DropItemManager : MonoBehaviour
     //增加速度
     public void AddSpeed()
     {
-        int score = GameManager.gameScore;
-
         // The fall speed grows with the log of the score but never drops below 3. For example,
         // score 100 gives ln(100)·1.3 ≈ 6.0, so speed is about -6.0. Below a score of about 10,
         // speed stays at -3. Score 0 gives Log = -infinity, which becomes +infinity and is clamped
         // to -3.
-        speed = Mathf.Log(score) * 1.3f * -1;
+        speed = Mathf.Log(GameManager.gameScore) * 1.3f * -1;
 
         if (speed > -3f)
         {
@@ -672,7 +668,7 @@ public class DropItemManager : MonoBehaviour
     public void WatchAds()
     {
         adsPanel.SetActive(false);
-        GameAds.Instance.ShowRewardedAd(new GameAds.ShowRewardedAdCallback(ShowAdsCallBack));
+        GameAds.Instance.ShowRewardedAd(ShowAdsCallBack);
 
     }
 

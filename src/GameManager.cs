@@ -161,7 +161,7 @@ public class GameManager : MonoBehaviour
     public void Play()
     {
 
-        this.GetComponent<SceneFadeController>().FadeOut(new System.Action(FadeOutToPlay));
+        this.GetComponent<SceneFadeController>().FadeOut(FadeOutToPlay);
     }
 
     private void FadeOutToPlay()
@@ -221,7 +221,7 @@ public class GameManager : MonoBehaviour
 
         highestScoreText.text = highestScore.ToString();
 
-        GameCenterManager.Instance.ReportScore(gameScore, new GameCenterManager.ReportScoreCallback(ReportScoreCallback));
+        GameCenterManager.Instance.ReportScore(gameScore, ReportScoreCallback);
 
     }
 
@@ -243,11 +243,11 @@ public class GameManager : MonoBehaviour
         //先登录再分享
         if (FacebookShareManager.Instance.FacebookIsLogin())
         {
-            FacebookShareManager.Instance.FaceBookShareLeaderboard(this, new FacebookShareManager.FaceBookShareLeaderboardCallBack(ShareLeaderboardFacebookCallback));
+            FacebookShareManager.Instance.FaceBookShareLeaderboard(this, ShareLeaderboardFacebookCallback);
         }
         else
         {
-            FacebookShareManager.Instance.LoginFacebook(new FacebookShareManager.LoginFacebookCallback(ShareLeaderboardLoginCallback));
+            FacebookShareManager.Instance.LoginFacebook(ShareLeaderboardLoginCallback);
         }
 
     }
@@ -260,7 +260,7 @@ public class GameManager : MonoBehaviour
         if (isSucceed)
         {
 
-            FacebookShareManager.Instance.FaceBookShareLeaderboard(this, new FacebookShareManager.FaceBookShareLeaderboardCallBack(ShareLeaderboardFacebookCallback));
+            FacebookShareManager.Instance.FaceBookShareLeaderboard(this, ShareLeaderboardFacebookCallback);
 
         }
         else

@@ -18,7 +18,7 @@ public class SplashController : MonoBehaviour
 
     private void FadeOut()
     {
-        this.GetComponent<SceneFadeController>().FadeOut(new System.Action(FadeOutToMain));
+        this.GetComponent<SceneFadeController>().FadeOut(FadeOutToMain);
     }
 
     private void FadeOutToMain()
