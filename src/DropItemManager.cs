@@ -454,8 +454,8 @@ public class DropItemManager : MonoBehaviour
             {
                 // Random.Range with int arguments excludes the upper bound, so the volume is 0.6
                 // to 0.9.
-                float va = Random.Range(6, 10) / 10.0f;
-                SoundController.instance.Play(colliderAudio, 1, va);
+                float volume = Random.Range(6, 10) / 10.0f;
+                SoundController.instance.Play(colliderAudio, 1, volume);
             }
 
         }
@@ -472,8 +472,8 @@ public class DropItemManager : MonoBehaviour
 
             if (PlayerPrefs.GetInt(GameManager.SOUND_KEY) == 0)
             {
-                float va = Random.Range(6, 10) / 10.0f;
-                SoundController.instance.Play(colliderAudio, 1, va);
+                float volume = Random.Range(6, 10) / 10.0f;
+                SoundController.instance.Play(colliderAudio, 1, volume);
             }
         }
     }
@@ -591,8 +591,8 @@ public class DropItemManager : MonoBehaviour
 
             if (PlayerPrefs.GetInt(GameManager.SOUND_KEY) == 0)
             {
-                float va = Random.Range(6, 10) / 10.0f;
-                SoundController.instance.Play(colliderAudio, 1, va);
+                float volume = Random.Range(6, 10) / 10.0f;
+                SoundController.instance.Play(colliderAudio, 1, volume);
             }
 
             buffList.Clear();
