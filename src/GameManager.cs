@@ -46,7 +46,7 @@ public class GameManager : MonoBehaviour
     public static int gameScore = 0;
 
     [HideInInspector]
-    public static int gameState = 0;
+    public static int gameState = STATE_GAME_START_MENU;
 
     [HideInInspector]
     public const int STATE_GAME_START_MENU = 0;
